@@ -1,0 +1,12 @@
+using System.Runtime.Serialization;
+using Rendario.Applications.Perseus.Base;
+
+namespace Maps.Plugins.Data.Job
+{
+    [DataContract(IsReference = true, Namespace = "Maps.Plugins.Manager")]
+    [KnownType(typeof(JobDescriptor))]
+    public abstract class JobBase : JobDescriptor
+    {
+        protected JobBase() { }
+    }
+}
