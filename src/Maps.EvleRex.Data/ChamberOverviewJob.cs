@@ -1,4 +1,4 @@
-using Rendario.Applications.Perseus.Base;
+using Fei.Applications.Perseus.Base;
 using Maps.Plugins.DataTypes;
 
 namespace Maps.Plugins.Data.Job

@@ -1,5 +1,5 @@
 using System.Runtime.Serialization;
-using Rendario.Applications.Perseus.Base;
+using Fei.Applications.Perseus.Base;
 
 namespace Maps.Plugins.Data.Job
 {

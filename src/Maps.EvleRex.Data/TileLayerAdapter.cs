@@ -4,11 +4,11 @@ using System.ComponentModel;
 using System.Diagnostics;
 using System.Threading.Tasks;
 using System.Windows.Media;
-using Rendario.Applications.Perseus.Base.Types;
-using Rendario.Applications.Perseus.Interfaces;
-using Rendario.Applications.Perseus.Project;
-using Rendario.Applications.SAL;
-using Rendario.Types;
+using Fei.Applications.Perseus.Base.Types;
+using Fei.Applications.Perseus.Interfaces;
+using Fei.Applications.Perseus.Project;
+using Fei.Applications.SAL;
+using Fei.Types;
 using Maps.Common.Extensions;
 using Maps.Common.Services;
 using Maps.Plugins.DataTypes;
@@ -17,14 +17,17 @@ using Maps.Plugins.Interfaces.Services;
 using Maps.Plugins.Interfaces.Services.DialogFactoryService;
 using Maps.Plugins.Interfaces.Services.DialogFactoryService.Dialogs.MessageDialog;
 using Maps.Plugins.Interfaces.Services.DialogService;
-using TileLayer = Rendario.Applications.Perseus.Project.TileLayer;
+using TileLayer = Fei.Applications.Perseus.Project.TileLayer;
+using PixelFormat = System.Drawing.Imaging.PixelFormat;
+using Angle = Fei.Applications.Perseus.Base.Types.Angle;
+using Length = Fei.Applications.Perseus.Base.Types.Length;
 
 namespace Maps.Plugins.Data.Layers.Adapters
 {
     /// <summary>
     ///     Plugin data type for <see cref="TileLayer" />.
     ///     <remarks>
-    ///         Converts Rendario <see cref="Rendario.Applications.Perseus.Base.Types" /> to
+    ///         Converts Fei <see cref="Fei.Applications.Perseus.Base.Types" /> to
     ///         <see cref="Maps.Plugins.DataTypes" />.
     ///     </remarks>
     /// </summary>
@@ -77,7 +80,7 @@ namespace Maps.Plugins.Data.Layers.Adapters
         public AngleValue ScanRotation
         {
             get => TileLayer.LayerRotation.ToPluginType();
-            set => TileLayer.LayerRotation = value.ToRendarioType();
+            set => TileLayer.LayerRotation = value.ToFeiType();
         }
 
         public double HorizontalOverlap
@@ -85,7 +88,7 @@ namespace Maps.Plugins.Data.Layers.Adapters
             get => TileLayer.OverlapHorizontal.ToDouble();
             set
             {
-                var newOverlap = value.ToRendarioType();
+                var newOverlap = value.ToFeiType();
                 TileLayer.OverlapHorizontal = double.IsNegativeInfinity(newOverlap.RawValue)
                     ? new Percentage(0)
                     : newOverlap;
@@ -97,7 +100,7 @@ namespace Maps.Plugins.Data.Layers.Adapters
             get => TileLayer.OverlapVertical.ToDouble();
             set
             {
-                var newOverlap = value.ToRendarioType();
+                var newOverlap = value.ToFeiType();
 
                 TileLayer.OverlapVertical = double.IsNegativeInfinity(newOverlap.RawValue)
                     ? new Percentage(0)
@@ -124,13 +127,13 @@ namespace Maps.Plugins.Data.Layers.Adapters
         public LengthValue TileHfw
         {
             get => PluginTypeConversions.ToPluginType(TileLayer.TileHfw);
-            set => TileLayer.TileHfw = PluginTypeConversions.ToRendarioType(value);
+            set => TileLayer.TileHfw = PluginTypeConversions.ToFeiType(value);
         }
 
         public LengthValue TotalHfw
         {
             get => TileLayer.TotalHfw.ToBaseType().ToPluginType();
-            set => TileLayer.TotalHfw = value.ToRendarioType();
+            set => TileLayer.TotalHfw = value.ToFeiType();
         }
 
         public LengthValue TotalVfw => TileLayer.TotalVfw.ToPluginType();
@@ -253,12 +256,12 @@ namespace Maps.Plugins.Data.Layers.Adapters
 
         public LengthValue PlaneSpacing {
             get => TileLayer.PlaneSpacing.ToPluginType();
-            set => TileLayer.PlaneSpacing = value.ToRendarioType();
+            set => TileLayer.PlaneSpacing = value.ToFeiType();
         }
 
         public LengthValue FirstPlaneDistance {
             get => TileLayer.FirstPlaneDistance.ToPluginType();
-            set => TileLayer.FirstPlaneDistance = value.ToRendarioType();
+            set => TileLayer.FirstPlaneDistance = value.ToFeiType();
         }
 
         public int ReferencePlaneIndex {
@@ -341,7 +344,7 @@ namespace Maps.Plugins.Data.Layers.Adapters
 
         private readonly PerseusProject project;
 
-        public TileLayerAdapter(ILayer layer, PerseusProject project)
+        public TileLayerAdapter(Fei.Applications.Perseus.Project.ILayer layer, PerseusProject project)
             : base(layer)
         {
             this.project = project;

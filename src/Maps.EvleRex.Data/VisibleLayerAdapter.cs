@@ -3,21 +3,22 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Windows.Media;
-using Rendario.Applications.Perseus.Project;
+using Fei.Applications.Perseus.Project;
 using Maps.Common.Extensions;
 using Maps.Plugins.DataTypes;
 using Maps.Plugins.Interfaces;
+using Color = System.Drawing.Color;
 
 namespace Maps.Plugins.Data.Layers.Adapters
 {
     /// <summary>
     ///     Class containing all properties of the VisibleLayerBase inside one class.
     /// </summary>
-    public class VisibleLayerAdapter : GroupLayerAdapter, IVisibleLayer
+    public class VisibleLayerAdapter : GroupLayerAdapter, Maps.Plugins.Interfaces.IVisibleLayer
     {
         protected VisibleLayerBase VisibleLayer => Layer as VisibleLayerBase;
 
-        public VisibleLayerAdapter(ILayer layer)
+        public VisibleLayerAdapter(Fei.Applications.Perseus.Project.ILayer layer)
             : base(layer)
         {
         }

@@ -1,7 +1,6 @@
 using Fei.Applications.Common;
 using Fei.Applications.Perseus.Project;
 using Fei.Applications.Perseus.Interfaces;
-using Fei.SharpCommon.Extensions;
 using Fei.Types;
 using Maps.Common.Services;
 using Maps.Plugins.Data.Layers.Interfaces;

@@ -30,7 +30,7 @@ namespace Maps.Plugins.Data.Templates.Adapters
                     OnPropertyChanged(nameof(IsDefault));
                     break;
                 case "TileLayer":
-                    OnPropertyChanged(nameof(Guid));
+                    OnPropertyChanged(nameof(TileLayer));
                     break;
                 case "SerializedPluginParameters":
                     OnPropertyChanged(nameof(SerializedPluginParameters));

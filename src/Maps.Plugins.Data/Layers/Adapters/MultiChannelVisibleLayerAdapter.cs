@@ -6,9 +6,9 @@ using System.Collections.Specialized;
 using System.Linq;
 using Maps.Plugins.DataTypes;
 using Maps.Plugins.Interfaces;
-using Rendario.Applications.Perseus.HolderManager;
-using Rendario.Applications.Perseus.Interfaces;
-using Rendario.Applications.Perseus.Project;
+using Fei.Applications.Perseus.HolderManager;
+using Fei.Applications.Perseus.Interfaces;
+using Fei.Applications.Perseus.Project;
 using Maps.Common.Services;
 
 #endregion
@@ -21,7 +21,7 @@ namespace Maps.Plugins.Data.Layers.Adapters
 
         #region Constructor
 
-        public MultiChannelVisibleLayerAdapter(Rendario.Applications.Perseus.Project.ILayer layer)
+        public MultiChannelVisibleLayerAdapter(Fei.Applications.Perseus.Project.ILayer layer)
             : base(layer)
         {
             ProjectLayer.ChannelGroups.CollectionChanged += projectLayer_ChannelGroups_CollectionChanged;

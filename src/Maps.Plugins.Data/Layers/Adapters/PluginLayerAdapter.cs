@@ -1,14 +1,14 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
-using Rendario.Applications.Common;
-using Rendario.Applications.Perseus.Project;
+using Fei.Applications.Common;
+using Fei.Applications.Perseus.Project;
 using Maps.Plugins.Interfaces;
 using Maps.Plugins.DataTypes;
 
 namespace Maps.Plugins.Data.Layers.Adapters
 {
-     class PluginLayerAdapter : NotifyPropertyChanged, Rendario.Applications.Perseus.Project.ILayer
+     class PluginLayerAdapter : NotifyPropertyChanged, Fei.Applications.Perseus.Project.ILayer
     {
         Maps.Plugins.Interfaces.ILayer Layer { get; set; }
 

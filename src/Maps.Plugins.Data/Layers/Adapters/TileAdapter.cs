@@ -1,6 +1,6 @@
 using System;
 using System.Diagnostics;
-using Rendario.Applications.Perseus.Project;
+using Fei.Applications.Perseus.Project;
 using Maps.Plugins.Interfaces;
 
 namespace Maps.Plugins.Data.Layers.Adapters

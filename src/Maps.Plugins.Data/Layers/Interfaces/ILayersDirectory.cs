@@ -1,4 +1,4 @@
-using Rendario.Applications.Perseus.Project;
+using Fei.Applications.Perseus.Project;
 using Maps.Plugins.Interfaces;
 
 namespace Maps.Plugins.Data.Layers.Interfaces
@@ -16,13 +16,13 @@ namespace Maps.Plugins.Data.Layers.Interfaces
         IAnnotationLayer GetAdapter(AnnotationLayer annotationLayer);
         IMeasurementLayer GetAdapter(MeasurementLayer measurementLayer);
 
-        Maps.Plugins.Interfaces.ILayerGroup GetAdapter(Rendario.Applications.Perseus.Project.ILayerGroup group);
+        Maps.Plugins.Interfaces.ILayerGroup GetAdapter(Fei.Applications.Perseus.Project.ILayerGroup group);
 
         IImageLayer GetAdapter(ImagePyramidLayer pyramidLayer);
 
-        IVisibleLayer GetAdapter(VisibleLayerBase visibleLayer);
+        Maps.Plugins.Interfaces.IVisibleLayer GetAdapter(VisibleLayerBase visibleLayer);
 
-        Maps.Plugins.Interfaces.ILayer GetAdapter(Rendario.Applications.Perseus.Project.ILayer layer);
-        Rendario.Applications.Perseus.Project.ILayer GetLayerForAdapter(Maps.Plugins.Interfaces.ILayer adapter);
+        Maps.Plugins.Interfaces.ILayer GetAdapter(Fei.Applications.Perseus.Project.ILayer layer);
+        Fei.Applications.Perseus.Project.ILayer GetLayerForAdapter(Maps.Plugins.Interfaces.ILayer adapter);
     }
 }

@@ -1,4 +1,4 @@
-using Rendario.Applications.Perseus.Project;
+using Fei.Applications.Perseus.Project;
 using Maps.Plugins.Interfaces.Services;
 
 namespace Maps.Plugins.Data.Projects.Interfaces

@@ -1,4 +1,4 @@
-using Rendario.Applications.Perseus.Project;
+using Fei.Applications.Perseus.Project;
 using Maps.Plugins.Interfaces;
 
 namespace Maps.Plugins.Data.Templates.Interfaces

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Windows.Controls;
 using System.Windows;
 
 using Maps.Plugins;
@@ -9,15 +8,12 @@ using Maps.Plugins.Interfaces;
 using Maps.Plugins.Data.Layers.Interfaces;
 using Maps.Plugins.Data.Layers.Adapters;
 using Maps.Plugins.Interfaces.Services;
-using Maps.Plugins.Data.HolderManager;
 
-using Rendario.Applications.Perseus.Interfaces;
-using Rendario.Applications.Perseus.Project;
-using Rendario.Applications.Perseus.DataServices;
-using Rendario.Types;
-using Rendario.Applications.Perseus.Manipulation;
+using Fei.Applications.Perseus.Interfaces;
+using Fei.Applications.Perseus.Project;
+using Fei.Applications.Perseus.DataServices;
+using Fei.Types;
 using Maps.Common.Services;
-using Rendario.Applications.Perseus.Measurements;
 
 namespace Maps.Plugins.Data.Layers
 {
@@ -25,14 +21,14 @@ namespace Maps.Plugins.Data.Layers
     {
         #region Private Fields and types
 
-        private Dictionary<Rendario.Applications.Perseus.Project.ILayer, LayerRecord> registeredLayers = new Dictionary<Rendario.Applications.Perseus.Project.ILayer, LayerRecord>();
+        private Dictionary<Fei.Applications.Perseus.Project.ILayer, LayerRecord> registeredLayers = new Dictionary<Fei.Applications.Perseus.Project.ILayer, LayerRecord>();
 
         private class LayerRecord
         {
             
             protected object syncObject = new object();
             private WeakReference layerAdapterRef = new WeakReference(null, false);
-            private Rendario.Applications.Perseus.Project.ILayer layer = null;
+            private Fei.Applications.Perseus.Project.ILayer layer = null;
 
             protected ILayersManagerService layersManagerService
             {
@@ -40,7 +36,7 @@ namespace Maps.Plugins.Data.Layers
             }
 
 
-            public Rendario.Applications.Perseus.Project.ILayer Layer
+            public Fei.Applications.Perseus.Project.ILayer Layer
             {
                 get
                 {
@@ -97,7 +93,7 @@ namespace Maps.Plugins.Data.Layers
                 }
             }
 
-            protected virtual Maps.Plugins.Interfaces.ILayer CreateAdapter(Rendario.Applications.Perseus.Project.ILayer layer)
+            protected virtual Maps.Plugins.Interfaces.ILayer CreateAdapter(Fei.Applications.Perseus.Project.ILayer layer)
             {
                 return new LayerAdapter(layer);
             }
@@ -105,16 +101,16 @@ namespace Maps.Plugins.Data.Layers
 
         private class LayerGroupRecord : LayerRecord
         {
-            override protected Maps.Plugins.Interfaces.ILayer CreateAdapter(Rendario.Applications.Perseus.Project.ILayer layer)
+            override protected Maps.Plugins.Interfaces.ILayer CreateAdapter(Fei.Applications.Perseus.Project.ILayer layer)
             {
-                if (layer is Rendario.Applications.Perseus.Project.ILayerGroup)
+                if (layer is Fei.Applications.Perseus.Project.ILayerGroup)
                 {
                     return new GroupLayerAdapter(layer);
                 }
                 return base.CreateAdapter(layer);
             }
 
-            public Rendario.Applications.Perseus.Project.ILayerGroup LayerGroup
+            public Fei.Applications.Perseus.Project.ILayerGroup LayerGroup
             {
                 set
                 {
@@ -122,7 +118,7 @@ namespace Maps.Plugins.Data.Layers
                 }
                 get
                 {
-                    return this.Layer as Rendario.Applications.Perseus.Project.ILayerGroup;
+                    return this.Layer as Fei.Applications.Perseus.Project.ILayerGroup;
                 }
             }
         }
@@ -147,7 +143,7 @@ namespace Maps.Plugins.Data.Layers
                 this.project = project;
             }
 
-            override protected Maps.Plugins.Interfaces.ILayer CreateAdapter(Rendario.Applications.Perseus.Project.ILayer layer)
+            override protected Maps.Plugins.Interfaces.ILayer CreateAdapter(Fei.Applications.Perseus.Project.ILayer layer)
             {
                 if (layer is TileLayer)
                 {
@@ -251,7 +247,7 @@ namespace Maps.Plugins.Data.Layers
 
         private class AnnotationLayerRecord : VisibleLayerRecord
         {
-            override protected Maps.Plugins.Interfaces.ILayer CreateAdapter(Rendario.Applications.Perseus.Project.ILayer layer)
+            override protected Maps.Plugins.Interfaces.ILayer CreateAdapter(Fei.Applications.Perseus.Project.ILayer layer)
             {
                 if (layer is AnnotationLayer)
                 {
@@ -275,7 +271,7 @@ namespace Maps.Plugins.Data.Layers
 
         private class MeasurementLayerRecord : VisibleLayerRecord
         {
-            override protected Maps.Plugins.Interfaces.ILayer CreateAdapter(Rendario.Applications.Perseus.Project.ILayer layer)
+            override protected Maps.Plugins.Interfaces.ILayer CreateAdapter(Fei.Applications.Perseus.Project.ILayer layer)
             {
                 if (layer is MeasurementLayer)
                 {
@@ -304,7 +300,7 @@ namespace Maps.Plugins.Data.Layers
                 get { return MapsServices.GetService<IImagePyramidProvider>(); }
             }
 
-            override protected Maps.Plugins.Interfaces.ILayer CreateAdapter(Rendario.Applications.Perseus.Project.ILayer layer)
+            override protected Maps.Plugins.Interfaces.ILayer CreateAdapter(Fei.Applications.Perseus.Project.ILayer layer)
             {
                 if (layer is ImagePyramidLayer)
                 {
@@ -333,7 +329,7 @@ namespace Maps.Plugins.Data.Layers
 
         private class VisibleLayerRecord : LayerRecord
         {
-            override protected Maps.Plugins.Interfaces.ILayer CreateAdapter(Rendario.Applications.Perseus.Project.ILayer layer)
+            override protected Maps.Plugins.Interfaces.ILayer CreateAdapter(Fei.Applications.Perseus.Project.ILayer layer)
             {
                 if (layer is VisibleLayerBase)
                 {
@@ -550,9 +546,9 @@ namespace Maps.Plugins.Data.Layers
             }
         }
 
-        public Maps.Plugins.Interfaces.ILayerGroup GetAdapter(Rendario.Applications.Perseus.Project.ILayerGroup group)
+        public Maps.Plugins.Interfaces.ILayerGroup GetAdapter(Fei.Applications.Perseus.Project.ILayerGroup group)
         {
-            return GetAdapter(group as Rendario.Applications.Perseus.Project.ILayer) as Maps.Plugins.Interfaces.ILayerGroup;
+            return GetAdapter(group as Fei.Applications.Perseus.Project.ILayer) as Maps.Plugins.Interfaces.ILayerGroup;
         }
 
         public IImageLayer GetAdapter(ImagePyramidLayer pyramidLayer)
@@ -574,7 +570,7 @@ namespace Maps.Plugins.Data.Layers
             }
         }
 
-        public IVisibleLayer GetAdapter(VisibleLayerBase visibleLayer)
+        public Maps.Plugins.Interfaces.IVisibleLayer GetAdapter(VisibleLayerBase visibleLayer)
         {
             VisibleLayerRecord visualLayerRec = null;
             lock (registeredLayers)
@@ -589,7 +585,7 @@ namespace Maps.Plugins.Data.Layers
                 {
                     visualLayerRec = registeredLayers[visibleLayer] as VisibleLayerRecord;
                 }
-                return visualLayerRec.LayerAdapter as IVisibleLayer;
+                return visualLayerRec.LayerAdapter as Maps.Plugins.Interfaces.IVisibleLayer;
             }
         }
 
@@ -606,7 +602,7 @@ namespace Maps.Plugins.Data.Layers
         #endregion
 
         #region IMapsLayersController Members
-        public Maps.Plugins.Interfaces.ILayer GetAdapter(Rendario.Applications.Perseus.Project.ILayer layer)
+        public Maps.Plugins.Interfaces.ILayer GetAdapter(Fei.Applications.Perseus.Project.ILayer layer)
         {
             LayerGroup group = layer as LayerGroup;
             if (group != null) return GetAdapter(group);
@@ -631,7 +627,7 @@ namespace Maps.Plugins.Data.Layers
             lock (registeredLayers)
             {
 
-                Rendario.Applications.Perseus.Project.ILayerGroup layerGroup = layer as Rendario.Applications.Perseus.Project.ILayerGroup;
+                Fei.Applications.Perseus.Project.ILayerGroup layerGroup = layer as Fei.Applications.Perseus.Project.ILayerGroup;
                 if (layerGroup != null)
                 {
                     LayerGroupRecord layerGroupRec = null;
@@ -667,7 +663,7 @@ namespace Maps.Plugins.Data.Layers
 
         }
 
-        public Rendario.Applications.Perseus.Project.ILayer GetLayerForAdapter(Maps.Plugins.Interfaces.ILayer adapter)
+        public Fei.Applications.Perseus.Project.ILayer GetLayerForAdapter(Maps.Plugins.Interfaces.ILayer adapter)
         {
             lock (registeredLayers)
             {

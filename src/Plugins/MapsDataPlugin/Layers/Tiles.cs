@@ -4,8 +4,8 @@ using System.Windows;
 using Maps.Plugins.Interfaces;
 
 
-using Rendario.Applications.Perseus.Project;
-using Rendario.Applications.Perseus.Interfaces;
+using Fei.Applications.Perseus.Project;
+using Fei.Applications.Perseus.Interfaces;
 
 namespace Maps.Plugins.Data.Layers
 {

@@ -254,7 +254,7 @@ namespace Maps.Plugins.Data.Holder
             }
             catch (Exception ex)
             {
-                var sbMsg = new StringBuilder("Cannot read definition of reference image");
+                var sbMsg = new StringBuilder("Cannot read definition of guidance image");
 
                 if (this.GuidanceImageGuid != Guid.Empty)
                 {

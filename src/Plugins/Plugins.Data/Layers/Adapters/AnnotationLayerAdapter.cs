@@ -4,7 +4,6 @@ namespace Maps.Plugins.Data.Layers.Adapters
     using System.Windows.Media;
     using Fei.Applications.Perseus.Base.Types;
     using Fei.Applications.Perseus.Project;
-    using FeiCommon.Services;
     using Maps.Common.Extensions;
     using Maps.Plugins.DataTypes;
     using Maps.Plugins.Interfaces;

@@ -1,7 +1,6 @@
 namespace Maps.Plugins.Data.Layers.Adapters
 {
     using System;
-    using FeiCommon.Services;
     using System.Collections.Specialized;
     using System.Collections.ObjectModel;
     using Maps.Plugins.Interfaces;

@@ -6,10 +6,7 @@ namespace Maps.Plugins.Data.Layers.Adapters
     using Maps.Plugins.Interfaces;
     using Maps.Common.Extensions;
     using Fei.Applications.Perseus.Base.Types;
-    using Fei.Applications.Perseus.Common;
-    using Fei.Applications.Perseus.HolderManager.Interfaces;
     using Fei.Applications.Perseus.Project.VectorGraphics;
-    using Fei.Applications.SFP;
     using Maps.Common.Types;
     using Maps.Plugins.Interfaces.VectorGraphics;
 

@@ -1,0 +1,57 @@
+using System;
+using System.IO;
+using System.Runtime.Serialization;
+using System.Xml;
+
+namespace Maps.Common.Utils
+{
+    /// <summary>
+    /// Stores objects with the data contract serializer. Every object is written with its
+    /// type and assembly, so that what a plugin stores (e.g. the fiducials of a holder
+    /// definition, kept behind interfaces) reads back as the same concrete types.
+    /// </summary>
+    public static class DataContractSerializer
+    {
+        public static void Serialize(Stream stream, object value)
+        {
+            using (var writer = XmlDictionaryWriter.CreateTextWriter(stream, System.Text.Encoding.UTF8, false))
+            {
+                CreateSerializer(value.GetType()).WriteObject(writer, value);
+            }
+        }
+
+        public static T Deserialize<T>(Stream stream)
+        {
+            using (var reader = XmlDictionaryReader.CreateTextReader(stream, XmlDictionaryReaderQuotas.Max))
+            {
+                return (T)CreateSerializer(typeof(T)).ReadObject(reader, false);
+            }
+        }
+
+        private static System.Runtime.Serialization.DataContractSerializer CreateSerializer(Type type)
+        {
+            return new System.Runtime.Serialization.DataContractSerializer(type, null, int.MaxValue, false, false, null, new TypeNameResolver());
+        }
+
+        private class TypeNameResolver : DataContractResolver
+        {
+            public override bool TryResolveType(Type type, Type declaredType, DataContractResolver knownTypeResolver, out XmlDictionaryString typeName, out XmlDictionaryString typeNamespace)
+            {
+                if (knownTypeResolver.TryResolveType(type, declaredType, null, out typeName, out typeNamespace))
+                {
+                    return true;
+                }
+                var dictionary = new XmlDictionary();
+                typeName = dictionary.Add(type.FullName);
+                typeNamespace = dictionary.Add(type.Assembly.FullName);
+                return true;
+            }
+
+            public override Type ResolveName(string typeName, string typeNamespace, Type declaredType, DataContractResolver knownTypeResolver)
+            {
+                return knownTypeResolver.ResolveName(typeName, typeNamespace, declaredType, null)
+                    ?? Type.GetType(typeName + ", " + typeNamespace);
+            }
+        }
+    }
+}

@@ -1,0 +1,47 @@
+namespace Maps.Plugins.Interfaces.Services.DialogFactoryService.Dialogs.MessageDialog
+{
+    /// <summary>
+    ///     The buttons of a message box.
+    /// </summary>
+    public enum ButtonPreset
+    {
+        Ok,
+        YesNo
+    }
+
+    /// <summary>
+    ///     The icon of a message box.
+    /// </summary>
+    public enum DialogIcon
+    {
+        None,
+        Warning
+    }
+
+    /// <summary>
+    ///     The button the user chose.
+    /// </summary>
+    public enum Result
+    {
+        None,
+        Yes,
+        No
+    }
+
+    /// <summary>
+    ///     A message box with an optional "do not ask again" check box.
+    /// </summary>
+    public interface IMessageBoxDialog
+    {
+        string Title { get; }
+
+        string Message { get; }
+
+        bool IsNotAgainVisible { get; set; }
+
+        bool IsNotAgainChecked { get; }
+
+        /// <summary>The user's answer, once the dialog has been shown.</summary>
+        Result Result { get; }
+    }
+}
