@@ -140,7 +140,7 @@ namespace Maps.Plugins.Data
         {
             if (layer == null)
                 return null;
-            return layersDirectory.GetAdapter((VisibleLayerBase)layer);
+            return layersDirectory.GetAdapter((Fei.Applications.Perseus.Project.ILayer)layer) as Maps.Plugins.Interfaces.IVisibleLayer;
         }
 
         public static IAnnotationLayer CreateAdapter(AnnotationLayer layer)
