@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Runtime.Serialization;
 using System.Xml;
 
@@ -30,7 +32,18 @@ namespace Maps.Common.Utils
 
         private static System.Runtime.Serialization.DataContractSerializer CreateSerializer(Type type)
         {
-            return new System.Runtime.Serialization.DataContractSerializer(type, null, int.MaxValue, false, false, null, new TypeNameResolver());
+            return new System.Runtime.Serialization.DataContractSerializer(type, GenericArguments(type), int.MaxValue, false, false, null, new TypeNameResolver());
+        }
+
+        // Known types: the type arguments of the type and its base classes (e.g. a holder definition's
+        // acquisition parameters). Mono writes a member declared as object without asking the resolver.
+        private static IEnumerable<Type> GenericArguments(Type type)
+        {
+            if (type == null)
+            {
+                return Type.EmptyTypes;
+            }
+            return (type.IsGenericType ? type.GetGenericArguments() : Type.EmptyTypes).Concat(GenericArguments(type.BaseType));
         }
 
         private class TypeNameResolver : DataContractResolver

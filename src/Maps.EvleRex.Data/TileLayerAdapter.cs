@@ -476,7 +476,7 @@ namespace Maps.Plugins.Data.Layers.Adapters
                     break;
                 case nameof(TileLayer.AcquisitionProgress):
                     OnPropertyChanged(nameof(AcquisitionProgress));
-                    AcquisitionProgressChanged?.Invoke(sender, new ProgressEventArgs(TileLayer.AcquisitionProgress));
+                    AcquisitionProgressChanged?.Invoke(this, new ProgressEventArgs(TileLayer.AcquisitionProgress));
                     break;
                 case nameof(TileLayer.TransformHistory):
                     OnPropertyChanged(nameof(AggregatedTransform));
