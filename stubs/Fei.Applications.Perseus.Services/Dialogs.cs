@@ -12,18 +12,14 @@ namespace Fei.Applications.Perseus.Services
     /// </summary>
     public class MessageBoxDialog : IMessageBoxDialog
     {
-        public MessageBoxDialog(string title, string message, ButtonPreset buttons, DialogIcon icon)
+        public MessageBoxDialog(string title, string message)
         {
             Title = title;
             Message = message;
-            Buttons = buttons;
-            Icon = icon;
         }
 
         public string Title { get; }
         public string Message { get; }
-        public ButtonPreset Buttons { get; }
-        public DialogIcon Icon { get; }
         public bool IsNotAgainVisible { get; set; }
         public bool IsNotAgainChecked { get; set; }
         public Result Result { get; set; }
@@ -33,7 +29,7 @@ namespace Fei.Applications.Perseus.Services
     {
         public IMessageBoxDialog CreateSimpleMessageBoxDialog(string title, string message, ButtonPreset buttons, DialogIcon icon)
         {
-            return new MessageBoxDialog(title, message, buttons, icon);
+            return new MessageBoxDialog(title, message);
         }
     }
 

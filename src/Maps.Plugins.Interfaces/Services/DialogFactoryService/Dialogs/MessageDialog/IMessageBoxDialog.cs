@@ -33,10 +33,6 @@ namespace Maps.Plugins.Interfaces.Services.DialogFactoryService.Dialogs.MessageD
     /// </summary>
     public interface IMessageBoxDialog
     {
-        string Title { get; }
-
-        string Message { get; }
-
         bool IsNotAgainVisible { get; set; }
 
         bool IsNotAgainChecked { get; }
