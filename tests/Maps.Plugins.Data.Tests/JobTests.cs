@@ -16,17 +16,19 @@ namespace Maps.Plugins.Data.Tests
         public void Job_DescribesItself_AndReadsBackWhenStored(Type type, string name)
         {
             var job = (JobDescriptor)Activator.CreateInstance(type);
+            Assert.Equal(name, job.DisplayName);
+            Assert.True(job.UsesMicroscope);
+
+            job.DisplayName = "Stored";
+            job.UsesMicroscope = false;
             var serializer = new DataContractSerializer(type);
             var stream = new MemoryStream();
-
             serializer.WriteObject(stream, job);
             stream.Position = 0;
             var read = (JobDescriptor)serializer.ReadObject(stream);
 
-            Assert.Equal(name, job.DisplayName);
-            Assert.True(job.UsesMicroscope);
-            Assert.Equal(name, read.DisplayName);
-            Assert.True(read.UsesMicroscope);
+            Assert.Equal("Stored", read.DisplayName);
+            Assert.False(read.UsesMicroscope);
         }
     }
 }
