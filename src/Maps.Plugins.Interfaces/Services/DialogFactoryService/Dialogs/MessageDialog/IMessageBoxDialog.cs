@@ -5,7 +5,6 @@ namespace Maps.Plugins.Interfaces.Services.DialogFactoryService.Dialogs.MessageD
     /// </summary>
     public enum ButtonPreset
     {
-        Ok,
         YesNo
     }
 
@@ -14,7 +13,6 @@ namespace Maps.Plugins.Interfaces.Services.DialogFactoryService.Dialogs.MessageD
     /// </summary>
     public enum DialogIcon
     {
-        None,
         Warning
     }
 
