@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Runtime.Serialization;
 using System.Xml;
 
@@ -10,7 +11,8 @@ namespace Maps.Common.Utils
     /// <summary>
     /// Stores objects with the data contract serializer. Every object is written with its
     /// type and assembly, so that what a plugin stores (e.g. the fiducials of a holder
-    /// definition, kept behind interfaces) reads back as the same concrete types.
+    /// definition, kept behind interfaces) reads back as the same concrete types. A type is read
+    /// back by name only from the assembly of the stored type or of one of its base classes.
     /// </summary>
     public static class DataContractSerializer
     {
@@ -32,7 +34,7 @@ namespace Maps.Common.Utils
 
         private static System.Runtime.Serialization.DataContractSerializer CreateSerializer(Type type)
         {
-            return new System.Runtime.Serialization.DataContractSerializer(type, GenericArguments(type), int.MaxValue, false, false, null, new TypeNameResolver());
+            return new System.Runtime.Serialization.DataContractSerializer(type, GenericArguments(type), int.MaxValue, false, false, null, new TypeNameResolver(type));
         }
 
         // Known types: the type arguments of the type and its base classes (e.g. a holder definition's
@@ -48,6 +50,16 @@ namespace Maps.Common.Utils
 
         private class TypeNameResolver : DataContractResolver
         {
+            private readonly HashSet<Assembly> assemblies = new HashSet<Assembly>();
+
+            public TypeNameResolver(Type type)
+            {
+                for (; type != null && type != typeof(object); type = type.BaseType)
+                {
+                    assemblies.Add(type.Assembly);
+                }
+            }
+
             public override bool TryResolveType(Type type, Type declaredType, DataContractResolver knownTypeResolver, out XmlDictionaryString typeName, out XmlDictionaryString typeNamespace)
             {
                 if (knownTypeResolver.TryResolveType(type, declaredType, null, out typeName, out typeNamespace))
@@ -63,7 +75,7 @@ namespace Maps.Common.Utils
             public override Type ResolveName(string typeName, string typeNamespace, Type declaredType, DataContractResolver knownTypeResolver)
             {
                 return knownTypeResolver.ResolveName(typeName, typeNamespace, declaredType, null)
-                    ?? Type.GetType(typeName + ", " + typeNamespace);
+                    ?? assemblies.Where(a => a.FullName == typeNamespace).Select(a => a.GetType(typeName)).FirstOrDefault();
             }
         }
     }

@@ -553,7 +553,7 @@ namespace Maps.Plugins.Data.Layers.Adapters
 
         public override int GetHashCode()
         {
-            return TileLayer.GetHashCode();
+            return base.GetHashCode();
         }
 
         public static bool operator ==(TileLayerAdapter x, ITileLayer y)

@@ -77,6 +77,7 @@ namespace Maps.Plugins.Data.Tests
         [InlineData("2021-03-04 05:06:07", "04.03.2021 05:06", "holder", "Incorrect format of timestamp")]
         [InlineData("ReferenceImage>", "Image>", "fiducial 'Mark A' [" + F + "]", "Missing reference image definition")]
         [InlineData("<FilePath>ref.png", "<FilePath>elsewhere.png", "fiducial 'Mark A' [" + F + "]", "The image file cannot be found.")]
+        [InlineData("<FilePath>guide.png", "<FilePath>elsewhere.png", "fiducial 'Mark A' [" + F + "]", "guidance image [44444444-4444-4444-4444-444444444444]. The image file cannot be found.")]
         [InlineData("<Threshold>0.8", "<Threshold>1.5", "fiducial 'Mark A' [" + F + "]", "between 0.0 and 1.0")]
         public void HolderDefinition_BrokenEntry_ThrowsNamingHolderOrFiducialAndCause(string oldText, string newText, string who, string cause)
         {
@@ -89,13 +90,16 @@ namespace Maps.Plugins.Data.Tests
         }
 
         [Fact]
-        public void HolderDefinition_ReferenceImageNotBesideXml_IsFoundInFiducialGuidFolder()
+        public void HolderDefinition_ImagesNotBesideXml_AreFoundInFiducialGuidFolder()
         {
             var path = WriteDefinition();
             var image = Path.Combine(Directory.CreateDirectory(Path.Combine(holders, F)).FullName, "ref.png");
             File.Move(Path.Combine(holders, "ref.png"), image);
+            var guide = Path.Combine(holders, F, "guide.png");
+            File.Move(Path.Combine(holders, "guide.png"), guide);
 
-            Assert.Equal(image, new TestHolderDefinition(path).FiducialDefinitions[new Guid(F)].ReferenceImage.FilePath);
+            var fiducial = new TestHolderDefinition(path).FiducialDefinitions[new Guid(F)];
+            Assert.Equal((image, guide), (fiducial.ReferenceImage.FilePath, fiducial.GuidanceImage.FilePath));
         }
 
         [Fact]

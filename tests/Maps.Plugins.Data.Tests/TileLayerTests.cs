@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
@@ -141,6 +142,26 @@ namespace Maps.Plugins.Data.Tests
             Assert.Same(tile, adapter.Tiles[1, 1]);
             Assert.Same(tile, adapter.Tiles.Last());
             Assert.Same(layer.Tiles[1, 1], Adapters.CreateAdapter(tile));
+        }
+
+        [Fact]
+        public void TileAdapter_KeepsItsHashCode_AfterItsDeletedTileIsCollected()
+        {
+            ITile tile = DeletedTile();
+            int hash = tile.GetHashCode();
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+            Assert.Null(((Layers.Adapters.TileAdapter)tile).TileData);
+            Assert.Equal(hash, tile.GetHashCode());
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private ITile DeletedTile()
+        {
+            adapter.Resize(2, 1);
+            ITile tile = adapter.Tiles[1, 0];
+            adapter.Resize(1, 1);
+            return tile;
         }
 
         [Fact]

@@ -9,10 +9,12 @@ namespace Maps.Plugins.Data.Templates.Adapters
     public class TemplateAdapter : NotifyPropertyChanged, ITileSetTemplate, IEquatable<TileSetTemplate>, IEquatable<ITileSetTemplate>
     {
         private WeakReference templateRef;
+        private readonly int hashCode;
         public TemplateAdapter(TileSetTemplate template)
         {
             IsDestroyed = false;
             templateRef = new WeakReference(template);
+            hashCode = template.GetHashCode();
             template.PropertyChanged += this.Template_PropertyChanged;
         }
 
@@ -57,6 +59,11 @@ namespace Maps.Plugins.Data.Templates.Adapters
 
         protected virtual void OnDestroyed()
         {
+            var template = Template;
+            if (template != null)
+            {
+                template.PropertyChanged -= this.Template_PropertyChanged;
+            }
             Destroyed?.Invoke(this, EventArgs.Empty);
         }
 
@@ -149,7 +156,7 @@ namespace Maps.Plugins.Data.Templates.Adapters
         }
         public override int GetHashCode()
         {
-            return Template.GetHashCode();
+            return hashCode;
         }
         #endregion
         #region operator overloads

@@ -192,6 +192,7 @@ namespace Maps.Plugins.Data.Layers.Adapters
 
         public void RemoveChannel(IChannelDefinition channelDefinition)
         {
+            histogramService.UnregisterHistogram(((ChannelDefinition)channelDefinition).Guid);
             ProjectLayer.ChannelDefinitions.Remove((ChannelDefinition)channelDefinition);
         }
 

@@ -9,10 +9,12 @@ namespace Maps.Plugins.Data.Layers.Adapters
     public class TileAdapter : ITile
     {
         readonly WeakReference tileRef;
+        readonly int hashCode;
         private bool tileDestroyed;
         public TileAdapter(TileData tile)
         {
             tileRef = new WeakReference(tile);
+            hashCode = tile.GetHashCode();
             TileLayerGuid = tile.TileLayer.Guid;
         }
 
@@ -95,7 +97,7 @@ namespace Maps.Plugins.Data.Layers.Adapters
 
         public override int GetHashCode()
         {
-            return TileData.GetHashCode();
+            return hashCode;
         }
 
         public static bool operator ==(TileAdapter x, ITile y)

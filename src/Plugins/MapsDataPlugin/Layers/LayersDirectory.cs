@@ -227,6 +227,7 @@ namespace Maps.Plugins.Data.Layers
                         {
                             tileAdapter.TileDestroyed();
                         }
+                        tileAdapterRefs.Remove(tile);
                     }
                 }
             }

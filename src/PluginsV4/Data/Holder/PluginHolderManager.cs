@@ -44,7 +44,7 @@ namespace Maps.Plugins.Data.Holder
                 }
 
                 //formal update or reload changes
-                this.SaveHolderDefinition(holder, projectHolderDefinitionPath);
+                this.SaveHolderDefinition(holder, curHolderDef, projectHolderDefinitionPath);
                 return curHolderDef;
             }
 

@@ -247,6 +247,15 @@ namespace Maps.Plugins.Data.Holder
                 }
 
                 this.FilePath = Path.Combine(holderDefinitionFolderPath, filePath);
+                if (!File.Exists(this.FilePath))
+                {
+                    this.FilePath = Path.Combine(holderDefinitionFolderPath, fiducialGuid.ToString(), filePath);
+                }
+
+                if (!File.Exists(this.FilePath))
+                {
+                    throw new HolderDefinitionException("The image file cannot be found.");
+                }
 
                 var x = DefinitionUtils.ReadDouble(definitionNode, "LocationOffset/X", null, "Invalid Local Offset X value", 0.0).Value;
                 var y = DefinitionUtils.ReadDouble(definitionNode, "LocationOffset/Y", null, "Invalid Local Offset Y value", 0.0).Value;

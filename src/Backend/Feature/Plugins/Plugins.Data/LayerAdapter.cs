@@ -33,6 +33,11 @@ namespace Maps.Plugins.Data.Layers.Adapters
         private WeakReference layerRef;
 
         /// <summary>
+        /// The layer's hash code, kept as the layer may be collected while the adapter lives.
+        /// </summary>
+        private readonly int hashCode;
+
+        /// <summary>
         /// Gets ILayersManagerService service
         /// </summary>
         protected ILayersManagerService layersManagerService
@@ -52,6 +57,7 @@ namespace Maps.Plugins.Data.Layers.Adapters
         {
             layerDestroyed = false;
             layerRef = new WeakReference(layer);
+            hashCode = layer.GetHashCode();
             layer.PropertyChanged += this.Layer_PropertyChanged;
         }
 
@@ -342,7 +348,7 @@ namespace Maps.Plugins.Data.Layers.Adapters
 
         public override int GetHashCode()
         {
-            return Layer.GetHashCode();
+            return hashCode;
         }
 
         public static bool operator ==(LayerAdapter x, ILayer y)
