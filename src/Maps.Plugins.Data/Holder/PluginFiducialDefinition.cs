@@ -50,8 +50,8 @@ namespace Maps.Plugins.Data.Holder
 
                 this.RequiredStageAngle = requiredAngle != null ? requiredAngle.ToBaseType() : (Angle?) null;
 
-                var acquParami1Node = definitionNode.SelectSingleNode("AcquisitionParameters");
-                this.FiducialParameters = this.ReadAcquisitionParameters(acquParami1Node, holderFiducialParameters);
+                var acquParamNode = definitionNode.SelectSingleNode("AcquisitionParameters");
+                this.FiducialParameters = this.ReadAcquisitionParameters(acquParamNode, holderFiducialParameters);
 
                 // Reference image.
                 var refImageNode = definitionNode.SelectSingleNode("ReferenceImage");

@@ -39,9 +39,9 @@ namespace Maps.Plugins.Data.Projects
         {
             lock (registeredProjects)
             {
-                var project = registeredProjects.Values.FirstOrDefault(rec => rec.ProjectAdapter == adapter);
-                if (project != null)
-                    return project.Project;
+                var record = registeredProjects.Values.FirstOrDefault(rec => rec.ProjectAdapter == adapter);
+                if (record != null)
+                    return record.Project;
 
                 return null;
             }

@@ -77,9 +77,9 @@ namespace Maps.Plugins.Data.Templates
         {
             lock (registeredTemplates)
             {
-                var template = registeredTemplates.Values.FirstOrDefault(rec => rec.TemplateAdapter == adapter);
-                if (template != null)
-                    return template.Template;
+                var record = registeredTemplates.Values.FirstOrDefault(rec => rec.TemplateAdapter == adapter);
+                if (record != null)
+                    return record.Template;
                 return null;
             }
         }

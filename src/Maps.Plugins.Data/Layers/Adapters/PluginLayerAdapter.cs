@@ -15,9 +15,9 @@ namespace Maps.Plugins.Data.Layers.Adapters
          public PluginLayerAdapter(Maps.Plugins.Interfaces.ILayer layer)
          {
              Layer = layer;
-             var n = layer as INotifyPropertyChanged;
-             if (n != null)
-                 n.PropertyChanged += Layer_PropertyChanged;
+             var notifyingLayer = layer as INotifyPropertyChanged;
+             if (notifyingLayer != null)
+                 notifyingLayer.PropertyChanged += Layer_PropertyChanged;
          }
 
         void Layer_PropertyChanged(object sender, PropertyChangedEventArgs e)

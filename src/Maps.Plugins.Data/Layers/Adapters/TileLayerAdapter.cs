@@ -509,14 +509,14 @@ namespace Maps.Plugins.Data.Layers.Adapters
                 return true;
             }
 
-            var b = obj as TileLayerAdapter;
+            var adapter = obj as TileLayerAdapter;
 
-            if (ReferenceEquals(b, null))
+            if (ReferenceEquals(adapter, null))
             {
                 return false;
             }
 
-            return ReferenceEquals(TileLayer, b.TileLayer);
+            return ReferenceEquals(TileLayer, adapter.TileLayer);
         }
 
         public bool Equals(ITileLayer other)
@@ -531,14 +531,14 @@ namespace Maps.Plugins.Data.Layers.Adapters
                 return true;
             }
 
-            var b = other as TileLayerAdapter;
+            var adapter = other as TileLayerAdapter;
 
-            if (ReferenceEquals(b, null))
+            if (ReferenceEquals(adapter, null))
             {
                 return false;
             }
 
-            return ReferenceEquals(TileLayer, b.TileLayer);
+            return ReferenceEquals(TileLayer, adapter.TileLayer);
         }
 
         public bool Equals(TileLayer other)
